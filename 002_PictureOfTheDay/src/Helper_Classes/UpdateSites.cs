@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using MediaPortal.Common;
+using MediaPortal.Common.PathManager;
+using MediaPortal.Common.Settings;
+using PictureOfTheDay.Settings;
+
+
+    namespace PictureOfTheDay.Helper_Classes
+    {
+        public class UpdateSites
+        {
+           
+            public static List<PictureInfos> PictureSetupList = new List<PictureInfos>();
+
+            /// <summary>
+            /// Reloads the stored list, asks every plugin in the folder for today's picture, adds
+            /// only new ones and saves the result.
+            /// </summary>
+            public static void LoadPlugins(string path)
+            {
+                string[] files = Directory.GetFiles(path);
+
+                // A missing stored list falls back to an empty one so the checks below can run.
+                PictureSetupList = ServiceRegistration.Get<ISettingsManager>().Load<PictureSettings>().PictureSetupList ??
+                                   new List<PictureInfos>();
+
+                // Only files with the extension ".dll" are loaded; every public non-abstract type
+                // implementing IPlugin becomes one module.
+                foreach (var modul in from file in files
+                    select new {file, fileInfo = new FileInfo(file)}
+                    into a
+                    where (a.fileInfo.Extension.Equals(".dll"))
+                    select GetModul(a.file, typeof (IPlugin.IPlugin))
+                    into dictionary
+                    from a in dictionary
+                    select a)
+                {
+                    IPlugin.IPlugin grap = modul.Value as IPlugin.IPlugin;
+
+                    if (grap == null)
+                        continue;
+
+                    PictureInfos pi = new PictureInfos
+                    {
+                        PluginTitel = grap.Name,
+                        Date = DateTime.Today.ToShortDateString(),
+                        Titel = grap.Titel,
+                        Category = grap.Category,
+                        Description = grap.Description,
+                        ImageOnline = grap.Image,
+                        ImageOffline = GetOfflinePath(grap.Name, DateTime.Today.ToShortDateString(), grap.Image),
+                        Photographer = grap.Photographer
+                    };
+
+
+
+                    // A picture is skipped if any stored entry has the same file path, title or
+                    // description; because the path contains the date, a second run on the same
+                    // day adds nothing.
+                    if(!IsNewImage(pi))
+                        continue;
+
+
+                    if (!IsNewTitel(pi))
+                        continue;
+
+                    if (!IsNewDescription(pi))
+                        continue;
+
+                    // The entry is added before the download finishes, so the gallery can list a
+                    // file that does not exist yet.
+                    PictureSetupList.Add(pi);
+                    SaveImage(grap.Image, pi.ImageOffline);
+
+                }
+
+                //save
+                ServiceRegistration.Get<ISettingsManager>().Save(new PictureSettings(PictureSetupList));
+
+
+            }
+
+            /// <summary>
+            /// Builds &lt;DATA&gt;\PictureOfTheDay\&lt;name&gt;\&lt;date&gt;&lt;extension&gt; and
+            /// creates the folder if needed; an image URL ending in "pic.jpg" yields the short date
+            /// string followed by ".jpg".
+            /// </summary>
+            private static string GetOfflinePath(string name, string date, string online)
+            {
+                string path = Path.Combine(ServiceRegistration.Get<IPathManager>().GetPath("<DATA>") + "\\PictureOfTheDay", name);
+                if (!Directory.Exists(path))
+                {
+                    Directory.CreateDirectory(path);
+                }
+
+                // A URL with no "." makes LastIndexOf return -1, and Substring then throws
+                // ArgumentOutOfRangeException.
+                return Path.Combine(path,
+                    date + online.Substring(online.LastIndexOf(@".", StringComparison.Ordinal)));
+            }
+
+            private static bool IsNewImage(PictureInfos pi)
+            {
+                return PictureSetupList.All(piOld => piOld.ImageOffline != pi.ImageOffline);
+            }
+
+            private static bool IsNewDescription(PictureInfos pi)
+            {
+                return PictureSetupList.All(piOld => piOld.Description != pi.Description);
+            }
+
+            private static bool IsNewTitel(PictureInfos pi)
+            {
+                return PictureSetupList.All(piOld => piOld.Titel != pi.Titel);
+            }
+
+
+            /// <summary>
+            /// DownloadFileAsync returns at once; LoadPlugins saves and returns without waiting for
+            /// the file.
+            /// </summary>
+            private static void SaveImage(string url, string path)
+            {
+
+                //create the web client instance
+                WebClient wcDownload = new WebClient();
+
+                //initiate the download
+                wcDownload.DownloadFileAsync(new Uri(url), path);
+            }
+
+
+            /// <summary>
+            /// Returns one instance per matching type, keyed by the type's simple name.
+            /// </summary>
+            private static Dictionary<string, object> GetModul(string pFileName, Type pTypeInterface)
+            {
+                var dictionaryListModel = new Dictionary<string, object>();
+
+                Assembly aModuleToLoad = Assembly.LoadFrom(pFileName);
+                // The interface is found by full name, ignoring case.
+                foreach (var type in aModuleToLoad.GetTypes()
+                    .Where(type => type.IsPublic && !type.IsAbstract)
+                    .Select(type => new {type, typeInterface = type.GetInterface(pTypeInterface.ToString(), true)})
+                    .Where(a => a.typeInterface != null)
+                    .Select(a => a.type))
+                    {
+                        // CreateInstance needs a public parameterless constructor; two matching
+                        // types with the same simple name make Add throw.
+                        object activator = Activator.CreateInstance(type);
+                        dictionaryListModel.Add(type.Name, activator);
+                    }
+                return dictionaryListModel;
+            }
+        }
+    }
