@@ -53,7 +53,7 @@ using PictureOfTheDay.Settings;
                         Category = grap.Category,
                         Description = grap.Description,
                         ImageOnline = grap.Image,
-                        ImageOffline = GetOfflinePath(grap.Name, DateTime.Today.ToShortDateString(), grap.Image),
+                        ImageOffline = GetOfflinePath(grap.Name, DateTime.Today.ToString("yyyy-MM-dd"), grap.Image),
                         Photographer = grap.Photographer
                     };
 
@@ -87,8 +87,8 @@ using PictureOfTheDay.Settings;
 
             /// <summary>
             /// Builds &lt;DATA&gt;\PictureOfTheDay\&lt;name&gt;\&lt;date&gt;&lt;extension&gt; and
-            /// creates the folder if needed; an image URL ending in "pic.jpg" yields the short date
-            /// string followed by ".jpg".
+            /// creates the folder if needed; an image URL ending in "pic.jpg" yields the date as
+            /// yyyy-MM-dd followed by ".jpg".
             /// </summary>
             private static string GetOfflinePath(string name, string date, string online)
             {
