@@ -34,8 +34,8 @@ namespace Frankfurter_Allgemeine
             var stream = request.GetResponse().GetResponseStream();
             if (stream != null)
             {
-                var reader = new StreamReader(stream);
-                _webText = reader.ReadToEnd();
+                using (var reader = new StreamReader(stream))
+                    _webText = reader.ReadToEnd();
             }
 
             // These must run after _webText is filled, because every getter reads it.

@@ -78,8 +78,8 @@ namespace Starobserver
 
             if (str != null)
             {
-                var myReader = new StreamReader(str);
-                _webText = HttpUtility.HtmlDecode(myReader.ReadToEnd());
+                using (var myReader = new StreamReader(str))
+                    _webText = HttpUtility.HtmlDecode(myReader.ReadToEnd());
             }
 
             // The extraction order is free, but each Get method needs _webText loaded; if the
