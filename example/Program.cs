@@ -56,23 +56,25 @@ namespace Example
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                var words = line.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
-                int number;
-                if (line.Trim() == "filter")
-                    Enter(StateModels.First(state => state.Value.GetType().Name == "DlgSelectPictureSite").Key);
-                else if (words.Length == 2 && words[0] == "pick" && int.TryParse(words[1], out number) &&
-                         number >= 1 && number <= ListOnShow().Count)
-                {
-                    if (!Click("Selected", ListOnShow()[number - 1]))
-                        continue;
-                }
-                else if (line.Trim() != "delete" || !Click("Delete"))
-                {
+                if (Do(line.Trim()))
+                    Show();
+                else
                     Console.WriteLine(Commands);
-                    continue;
-                }
-                Show();
             }
+        }
+
+        private static bool Do(string command)
+        {
+            var words = command.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+            int number;
+            if (command == "filter")
+                Enter(StateModels.First(state => state.Value.GetType().Name == "DlgSelectPictureSite").Key);
+            else if (words.Length == 2 && words[0] == "pick" && int.TryParse(words[1], out number) &&
+                     number >= 1 && number <= ListOnShow().Count)
+                return Click("Selected", ListOnShow()[number - 1]);
+            else
+                return command == "delete" && Click("Delete");
+            return true;
         }
 
         private static string Attribute(XElement element, string name)
@@ -100,10 +102,7 @@ namespace Example
             var top = Workflow.States.Last();
             var action = StateModels[top].GetType().GetMethod(method);
             if (action == null)
-            {
-                Console.WriteLine(Commands);
                 return false;
-            }
             var count = Workflow.States.Count;
             action.Invoke(StateModels[top], arguments);
             var pushed = Workflow.States.Skip(count).ToList();

@@ -4,10 +4,10 @@
 set -eu
 here=$(cd "$(dirname "$0")" && pwd)
 port=${SITES_PORT:-18431}
-dotnet build "$here/Sites.csproj" -nologo -v q -clp:NoSummary
+dotnet msbuild "$here/Sites.csproj" -restore -nologo -v:q
 mono "$here/bin/Debug/Sites.exe" "$here" "$port" &
 server=$!
 trap 'kill $server' EXIT
-until (echo > "/dev/tcp/127.0.0.1/$port") 2> /dev/null; do sleep 0.2; done
+until (echo > "/dev/tcp/127.0.0.1/$port") 2> /dev/null; do kill -0 $server; sleep 0.2; done
 export http_proxy=http://127.0.0.1:$port MONO_IOMAP=all
 "$@"
