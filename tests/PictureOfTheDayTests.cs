@@ -128,8 +128,7 @@ namespace PictureOfTheDay.Tests
         [Fact]
         public void ActivatingStoresEachSitesNewPictureOnceAndDownloadsItsImage()
         {
-            foreach (var site in new[] {typeof (Frankfurter_Allgemeine.Infos), typeof (Starobserver.Infos)})
-                File.Copy(site.Assembly.Location, Path.Combine(_pluginFolder, Path.GetFileName(site.Assembly.Location)));
+            CopySitePlugins();
             File.WriteAllText(Path.Combine(_pluginFolder, "readme.txt"), "not a plugin");
 
             new Home().Activated(new PluginRuntime());
@@ -153,8 +152,7 @@ namespace PictureOfTheDay.Tests
         [Fact]
         public void APictureWhoseTitleOrDescriptionIsStoredUnderAnotherPathIsNotAdded()
         {
-            File.Copy(typeof (Frankfurter_Allgemeine.Infos).Assembly.Location, Path.Combine(_pluginFolder, "FrankfurterAllgemeine.dll"));
-            File.Copy(typeof (Starobserver.Infos).Assembly.Location, Path.Combine(_pluginFolder, "Starobserver.dll"));
+            CopySitePlugins();
             var sameTitel = Picture("Frankfurter Allgemeine", "old.jpg");
             sameTitel.Titel = new Frankfurter_Allgemeine.Infos().Titel;
             var sameDescription = Picture("Starobserver", "old.jpg");
@@ -180,6 +178,12 @@ namespace PictureOfTheDay.Tests
             }
             var dialog = plugin.Descendants("DialogState").Single(state => new Guid((string) state.Attribute("Id")) == PictureSettingsState);
             Assert.Equal(new DlgPictureSettings().ModelId, new Guid((string) dialog.Attribute("WorkflowModel")));
+        }
+
+        private void CopySitePlugins()
+        {
+            foreach (var site in new[] {typeof (Frankfurter_Allgemeine.Infos), typeof (Starobserver.Infos)})
+                File.Copy(site.Assembly.Location, Path.Combine(_pluginFolder, Path.GetFileName(site.Assembly.Location)));
         }
 
         private static IEnumerable<string> Paths()
