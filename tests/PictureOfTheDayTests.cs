@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using System.Xml.Linq;
 using MediaPortal.Common;
@@ -130,6 +131,17 @@ namespace PictureOfTheDay.Tests
         {
             CopySitePlugins();
             File.WriteAllText(Path.Combine(_pluginFolder, "readme.txt"), "not a plugin");
+            var proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            try
+            {
+                new Home().Activated(new PluginRuntime());
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+            Assert.Empty(Stored());
 
             new Home().Activated(new PluginRuntime());
             new Home().Activated(new PluginRuntime());

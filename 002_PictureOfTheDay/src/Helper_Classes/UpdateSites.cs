@@ -129,6 +129,7 @@ using PictureOfTheDay.Settings;
 
                 //create the web client instance
                 WebClient wcDownload = new WebClient();
+                wcDownload.DownloadFileCompleted += (sender, e) => wcDownload.Dispose();
 
                 //initiate the download
                 wcDownload.DownloadFileAsync(new Uri(url), path);
@@ -151,8 +152,17 @@ using PictureOfTheDay.Settings;
                     .Select(a => a.type))
                     {
                         // CreateInstance needs a public parameterless constructor; two matching
-                        // types with the same simple name make Add throw.
-                        object activator = Activator.CreateInstance(type);
+                        // types with the same simple name make Add throw. A plugin whose
+                        // constructor throws, e.g. because its page cannot be downloaded, is skipped.
+                        object activator;
+                        try
+                        {
+                            activator = Activator.CreateInstance(type);
+                        }
+                        catch (TargetInvocationException)
+                        {
+                            continue;
+                        }
                         dictionaryListModel.Add(type.Name, activator);
                     }
                 return dictionaryListModel;
