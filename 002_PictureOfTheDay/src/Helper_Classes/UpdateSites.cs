@@ -152,8 +152,7 @@ using PictureOfTheDay.Settings;
                     .Select(a => a.type))
                     {
                         // CreateInstance needs a public parameterless constructor; two matching
-                        // types with the same simple name make Add throw. A plugin whose
-                        // constructor throws, e.g. because its page cannot be downloaded, is skipped.
+                        // types with the same simple name make Add throw.
                         object activator;
                         try
                         {
@@ -161,6 +160,8 @@ using PictureOfTheDay.Settings;
                         }
                         catch (TargetInvocationException)
                         {
+                            // A plugin whose constructor throws, e.g. because its page cannot be
+                            // downloaded, is skipped.
                             continue;
                         }
                         dictionaryListModel.Add(type.Name, activator);
