@@ -73,8 +73,7 @@ namespace Starobserver
             var myWebRequest = WebRequest.Create(Url);
             // The request carries the current user's default credentials.
             myWebRequest.Credentials = CredentialCache.DefaultCredentials;
-            var myResponse = myWebRequest.GetResponse();
-            var str = myResponse.GetResponseStream();
+            var str = myWebRequest.GetResponse().GetResponseStream();
 
             if (str != null)
             {
@@ -132,9 +131,7 @@ namespace Starobserver
             var tempStr = _webText.Substring(start, _webText.IndexOf("</p>", start, StringComparison.Ordinal) - start);
             // Splitting on '<' leaves each tag's remainder before its '>'. Only text after that
             // '>' is kept, so the first piece, which has no '>', is dropped.
-            var strArray = tempStr.Split(new[] {'<'});
-
-            foreach (var str in strArray)
+            foreach (var str in tempStr.Split(new[] {'<'}))
             {
                 start = str.IndexOf(">", StringComparison.Ordinal) + 1;
 

@@ -40,21 +40,21 @@ using PictureOfTheDay.Settings;
                     from a in dictionary
                     select a)
                 {
-                    IPlugin.IPlugin grap = modul.Value as IPlugin.IPlugin;
+                    IPlugin.IPlugin plugin = modul.Value as IPlugin.IPlugin;
 
-                    if (grap == null)
+                    if (plugin == null)
                         continue;
 
                     PictureInfos pi = new PictureInfos
                     {
-                        PluginTitel = grap.Name,
+                        PluginTitel = plugin.Name,
                         Date = DateTime.Today.ToShortDateString(),
-                        Titel = grap.Titel,
-                        Category = grap.Category,
-                        Description = grap.Description,
-                        ImageOnline = grap.Image,
-                        ImageOffline = GetOfflinePath(grap.Name, DateTime.Today.ToString("yyyy-MM-dd"), grap.Image),
-                        Photographer = grap.Photographer
+                        Titel = plugin.Titel,
+                        Category = plugin.Category,
+                        Description = plugin.Description,
+                        ImageOnline = plugin.Image,
+                        ImageOffline = GetOfflinePath(plugin.Name, DateTime.Today.ToString("yyyy-MM-dd"), plugin.Image),
+                        Photographer = plugin.Photographer
                     };
 
 
@@ -75,7 +75,7 @@ using PictureOfTheDay.Settings;
                     // The entry is added before the download finishes, so the gallery can list a
                     // file that does not exist yet.
                     PictureSetupList.Add(pi);
-                    SaveImage(grap.Image, pi.ImageOffline);
+                    SaveImage(plugin.Image, pi.ImageOffline);
 
                 }
 
@@ -141,7 +141,7 @@ using PictureOfTheDay.Settings;
             /// </summary>
             private static Dictionary<string, object> GetModul(string pFileName, Type pTypeInterface)
             {
-                var dictionaryListModel = new Dictionary<string, object>();
+                var modules = new Dictionary<string, object>();
 
                 Assembly aModuleToLoad = Assembly.LoadFrom(pFileName);
                 // The interface is found by full name, ignoring case.
@@ -153,10 +153,10 @@ using PictureOfTheDay.Settings;
                     {
                         // CreateInstance needs a public parameterless constructor; two matching
                         // types with the same simple name make Add throw.
-                        object activator;
+                        object instance;
                         try
                         {
-                            activator = Activator.CreateInstance(type);
+                            instance = Activator.CreateInstance(type);
                         }
                         catch (TargetInvocationException)
                         {
@@ -164,9 +164,9 @@ using PictureOfTheDay.Settings;
                             // downloaded, is skipped.
                             continue;
                         }
-                        dictionaryListModel.Add(type.Name, activator);
+                        modules.Add(type.Name, instance);
                     }
-                return dictionaryListModel;
+                return modules;
             }
         }
     }
